@@ -4,6 +4,7 @@ using IXVEVO.TouchpointAnalyticsClient.Interfaces;
 namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.Thermal
 {
 	/// <summary>
+	/// CASL transport. Yields null when CASL is absent or the command fails.
 	/// The fetch work is delegated to ThermalCommon.
 	/// </summary>
 	internal class CASLThermalValuesStrategy : IThermalValuesStrategy

@@ -14,8 +14,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Commons.Utils
     /// </summary>
     public static class DiskCheckUtils
     {
-        public const string EXECUTABLE_NAME = "ETD_GetSMART.exe";
-        public const string DATA_FILE_NAME = "SmartAttributes.json";
+        private const string EXECUTABLE_NAME = "ETD_GetSMART.exe";
+        private const string DATA_FILE_NAME = "SmartAttributes.json";
 
         /// <summary>
         /// True when the tool in that folder carries an Authenticode signature.

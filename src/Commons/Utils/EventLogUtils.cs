@@ -8,7 +8,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Commons.Utils
     /// </summary>
     public static class EventLogUtils
     {
-        public const string EVENT_SOURCE = "TouchpointAnalyticsClient";
+        private const string EVENT_SOURCE = "TouchpointAnalyticsClient";
 
         /// <summary>
         /// Writes the entry under the service's source with entryType; when a provider is named, the

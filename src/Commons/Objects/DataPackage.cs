@@ -48,9 +48,9 @@ namespace IXVEVO.TouchpointAnalyticsClient.Commons.Objects
         /// </summary>
         public string Serialize()
         {
-            return string.Join(",", Properties.Select(p => p.GetValue(this) is DateTime dateTime
+            return string.Join(",", Properties.Select(p => p.GetValue(this)).Select(value => value is DateTime dateTime
                 ? dateTime.ToString("o", CultureInfo.InvariantCulture)
-                : Convert.ToString(p.GetValue(this), CultureInfo.InvariantCulture))) + Environment.NewLine;
+                : Convert.ToString(value, CultureInfo.InvariantCulture))) + Environment.NewLine;
         }
     }
 }

@@ -26,14 +26,16 @@ namespace IXVEVO.TouchpointAnalyticsClient.Commons.Statistic
             var result = new List<JObject>();
             foreach (var group in readings.GroupBy(r => JsonConvert.SerializeObject(groupBy.Select(p => p.GetValue(r)))))
             {
-                typeof(T).GetProperty("SamplePointsActual")?.SetValue(group.First(), group.Count());
-                var statistics = JObject.FromObject(group.First());
-                foreach (var property in properties)
+                var first = group.First();
+                typeof(T).GetProperty("SamplePointsActual")?.SetValue(first, group.Count());
+                var statistics = JObject.FromObject(first);
+                foreach (var property in properties.Where(p => p.IsDefined(typeof(StatisticAttribute))))
                 {
+                    var values = group.Select(r => Convert.ToDouble(property.GetValue(r))).ToList();
+                    statistics.Remove(property.Name);
                     foreach (var statistic in property.GetCustomAttributes<StatisticAttribute>())
                     {
-                        statistics.Remove(property.Name);
-                        statistics[statistic.Key] = statistic.Compute(group.Select(r => Convert.ToDouble(property.GetValue(r))));
+                        statistics[statistic.Key] = statistic.Compute(values);
                     }
                 }
                 result.Add(statistics);

@@ -1,3 +1,4 @@
+using System;
 using System.IO.MemoryMappedFiles;
 using System.Text;
 
@@ -6,7 +7,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Commons.SharedMemory
     /// <summary>
     /// A named memory map shared with the graphics process; texts in it end with a zero byte.
     /// </summary>
-    public class SharedMemoryHelper
+    public class SharedMemoryHelper : IDisposable
     {
         public const string GraphicsTemperatureType = "GraphicsTemperature";
         private const int CAPACITY = 4096;
@@ -38,5 +39,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Commons.SharedMemory
             }
             return Encoding.UTF8.GetString(bytes).Split('\0')[0];
         }
+
+        public void Dispose() => _memory.Dispose();
     }
 }

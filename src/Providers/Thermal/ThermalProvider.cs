@@ -185,6 +185,9 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.Thermal
 
                         // Ids whose exchange fails are only recorded in idsNotCollected; the loop
                         // goes on to the next id.
+                        using (sharedMemory)
+                        using (processCanReadSemaphore)
+                        using (graphicsCanProcessWriteSemaphore)
                         foreach (var id in supportedGpuManufacturerList ??
                                            Enumerable.Empty<string>())
                         {

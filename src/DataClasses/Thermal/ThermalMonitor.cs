@@ -173,7 +173,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.Thermal
                             {
                                 String Msg = " Failed to collect" + thermalName + "status information from CASL Service";
                                 LOG.Warn(Msg);
-                                EventLogUtils.WriteEntryInEvents(Msg, System.Diagnostics.EventLogEntryType.Information, WindowsEventCodes.GET_THERMAL_DIAGNOSTIC_FUSION_UNSUCCESSFUL, this.Name, System.Diagnostics.EventLogEntryType.Error);
+                                EventLogUtils.WriteEntryInEvents(Msg, System.Diagnostics.EventLogEntryType.Information, WindowsEventCodes.GET_THERMAL_DIAGNOSTIC, this.Name, System.Diagnostics.EventLogEntryType.Error);
                             }
 
                             break;
@@ -241,8 +241,9 @@ namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.Thermal
                 }
                 results = FetchNewValues();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                LOG.Warn("Error while running Thermal Monitor", ex);
             }
             return results;
         }

@@ -417,28 +417,28 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.Thermal
         private List<DataClass> FetchCpuValues()
         {
             LOG.Debug("Fetching CPU values");
-            return FetchValuesFromStrategy(0, "Sensor",
+            return FetchValuesFromStrategy(ThermalCommon.CPU_COMMAND_CODE, "Sensor",
                 "CPU", "WMIThermalDiags");
         }
 
         private List<DataClass> FetchBatteryValues()
         {
             LOG.Debug("Fetching battery values");
-            return FetchValuesFromStrategy(4, "Sensor",
+            return FetchValuesFromStrategy(ThermalCommon.BATTERY_COMMAND_CODE, "Sensor",
                 "Battery", "WMIBatteryInfo");
         }
 
         private List<DataClass> FetchSystemValues()
         {
             LOG.Debug("Fetching system values");
-            return FetchValuesFromStrategy(2, "Sensor",
+            return FetchValuesFromStrategy(ThermalCommon.SYSTEM_COMMAND_CODE, "Sensor",
                 "System", "WMIThermalDiags");
         }
 
         private List<DataClass> FetchFanValues()
         {
             LOG.Debug("Fetching fan values");
-            return FetchValuesFromStrategy(3, "Fan",
+            return FetchValuesFromStrategy(ThermalCommon.FAN_COMMAND_CODE, "Fan",
                 "Fan", "WMIThermalDiags");
         }
 

@@ -106,25 +106,25 @@ namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.Thermal
         private List<ThermalMonitorDataClass> FetchCpuValues()
         {
             LOG.Debug("Fetching CPU values");
-            return FetchValuesFromCasl(ThermalCommon.CPU_COMMAND_CODE, ThermalCommon.THERMAL_TYPE_SENSOR, ThermalCommon.THERMAL_NAME_CPU, ThermalCommon.WMI_THERMAL_DIAGS);
+            return FetchValuesFromStrategy(ThermalCommon.CPU_COMMAND_CODE, ThermalCommon.THERMAL_TYPE_SENSOR, ThermalCommon.THERMAL_NAME_CPU, ThermalCommon.WMI_THERMAL_DIAGS);
         }
 
         private List<ThermalMonitorDataClass> FetchBatteryValues()
         {
             LOG.Debug("Fetching battery values [ThermalMonitor]");
-            return FetchValuesFromCasl(ThermalCommon.BATTERY_COMMAND_CODE, ThermalCommon.THERMAL_TYPE_SENSOR, ThermalCommon.THERMAL_NAME_BATTERY, ThermalCommon.WMI_BATTERY_INFO_SOURCE);
+            return FetchValuesFromStrategy(ThermalCommon.BATTERY_COMMAND_CODE, ThermalCommon.THERMAL_TYPE_SENSOR, ThermalCommon.THERMAL_NAME_BATTERY, ThermalCommon.WMI_BATTERY_INFO_SOURCE);
         }
 
         private List<ThermalMonitorDataClass> FetchSystemValues()
         {
             LOG.Debug("Fetching system values [ThermalMonitor]");
-            return FetchValuesFromCasl(ThermalCommon.SYSTEM_COMMAND_CODE, ThermalCommon.THERMAL_TYPE_SENSOR, ThermalCommon.THERMAL_NAME_SYSTEM, ThermalCommon.WMI_THERMAL_DIAGS);
+            return FetchValuesFromStrategy(ThermalCommon.SYSTEM_COMMAND_CODE, ThermalCommon.THERMAL_TYPE_SENSOR, ThermalCommon.THERMAL_NAME_SYSTEM, ThermalCommon.WMI_THERMAL_DIAGS);
         }
 
         private List<ThermalMonitorDataClass> FetchFanValues()
         {
             LOG.Debug("Fetching fan values [ThermalMonitor]");
-            return FetchValuesFromCasl(ThermalCommon.FAN_COMMAND_CODE, ThermalCommon.THERMAL_TYPE_FAN, ThermalCommon.THERMAL_NAME_FAN, ThermalCommon.WMI_THERMAL_DIAGS);
+            return FetchValuesFromStrategy(ThermalCommon.FAN_COMMAND_CODE, ThermalCommon.THERMAL_TYPE_FAN, ThermalCommon.THERMAL_NAME_FAN, ThermalCommon.WMI_THERMAL_DIAGS);
         }
 
         private byte[] GetThermalDiagnosticMonitorDataFusion(byte CommandCode)
@@ -144,7 +144,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.Thermal
         /// order, and stops at the first non-null result. Covers Fusion ("1") as well as CASL
         /// ("2").
         /// </summary>
-        protected virtual List<ThermalMonitorDataClass> FetchValuesFromCasl(byte commandCode, string thermalType, string thermalName, string source)
+        protected virtual List<ThermalMonitorDataClass> FetchValuesFromStrategy(byte commandCode, string thermalType, string thermalName, string source)
         {
             var thermalValues = new List<ThermalMonitorDataClass>();
             byte[] result = null;

@@ -347,7 +347,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.Thermal
                 if (criticalShutdownStateBit != -1)
                 {
                     double countForShutdownState = dataPackages
-                        .Where(package => GetBit(package.CriticalShutdownStatus, thermalReadErrorBit))
+                        .Where(package => GetBit(package.CriticalShutdownStatus, criticalShutdownStateBit))
                         .Count();
                     percentCriticalshutdownState = 100d * countForShutdownState / count;
                 }

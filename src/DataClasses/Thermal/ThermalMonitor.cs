@@ -129,14 +129,12 @@ namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.Thermal
 
         private byte[] GetThermalDiagnosticMonitorDataFusion(byte CommandCode)
         {
-            IThermalValuesStrategy thermalValuesStrategy = new FusionThermalValuesStrategy();
-            return thermalValuesStrategy.FetchThermalValues(CommandCode);
+            return new FusionThermalValuesStrategy().FetchThermalValues(CommandCode);
         }
 
         private byte[] GetThermalDiagnosticMonitorDataCASL(byte CommandCode)
         {
-            IThermalValuesStrategy thermalValuesStrategy = new CASLThermalValuesStrategy();
-            return thermalValuesStrategy.FetchThermalValues(CommandCode);
+            return new CASLThermalValuesStrategy().FetchThermalValues(CommandCode);
         }
 
         /// <summary>

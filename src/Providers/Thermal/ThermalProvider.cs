@@ -366,10 +366,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.Thermal
             LOG.Debug("Fetching GPU values");
             var list = new List<DataClass>();
 
-            var gpuData = graphicsTemperatures;
-
             // A null list, as left by a failed graphics collection, gives no records.
-            foreach (var dgpu in gpuData ?? Enumerable.Empty<GraphicsTemperaturesModel>())
+            foreach (var dgpu in graphicsTemperatures ?? Enumerable.Empty<GraphicsTemperaturesModel>())
             {
                 var dc = new ThermalDataClass()
                 {

@@ -198,8 +198,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.Thermal
         private ThermalStateMonitorDataPackage FetchThermalStateMonitorDataPackage()
         {
             LOG.Debug(message: "Fetching thermal values for supplementary data");
-            var fetchStrategy = new FusionThermalValuesStrategy();
-            var bytes = fetchStrategy.FetchThermalSupplementaryDataValues();
+            var bytes = new FusionThermalValuesStrategy().FetchThermalSupplementaryDataValues();
             // A null or empty buffer means the command is unsupported or failed. A non-empty
             // buffer shorter than 52 bytes throws IndexOutOfRange or ArgumentException in the
             // reads below, and the catch turns that into a null return.

@@ -148,17 +148,17 @@ namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.Thermal
                 inputData[i] = 0;
             try
             {
-                Task<Newtonsoft.Json.Linq.JObject> p1 = Task.Run(async () =>
+                Task<Newtonsoft.Json.Linq.JObject> commandTask = Task.Run(async () =>
                 {
                     return await WMIHelper.ExecuteBiosWmiCommandAsync(1, 0x28, 4, inputData, 128);
                 });
                 // Wait wraps failures in an AggregateException, whose own message is generic, so
                 // the log line appends the inner message.
-                p1.Wait();
+                commandTask.Wait();
                 // A missing returnCode or returnData field also lands in the catch block instead
                 // of returning data.
-                if (p1.Result["returnCode"].ToObject<int>() == 0)
-                    thermalDiagnosticResult = Convert.FromBase64String(p1.Result["returnData"].ToObject<string>());
+                if (commandTask.Result["returnCode"].ToObject<int>() == 0)
+                    thermalDiagnosticResult = Convert.FromBase64String(commandTask.Result["returnData"].ToObject<string>());
             }
             catch (Exception bizException)
             {
@@ -181,14 +181,14 @@ namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.Thermal
             byte[] thermalDiagnosticResult = null;
             try
             {
-                Task<Newtonsoft.Json.Linq.JObject> p1 = Task.Run(async () =>
+                Task<Newtonsoft.Json.Linq.JObject> commandTask = Task.Run(async () =>
                 {
                     return await WMIHelper.ExecuteBiosWmiCommandAsync(1, 0x5E, 0, inputData, 128);
                 });
 
-                p1.Wait();
-                if (p1.Result["returnCode"].ToObject<int>() == 0)
-                    thermalDiagnosticResult = Convert.FromBase64String(p1.Result["returnData"].ToObject<string>());
+                commandTask.Wait();
+                if (commandTask.Result["returnCode"].ToObject<int>() == 0)
+                    thermalDiagnosticResult = Convert.FromBase64String(commandTask.Result["returnData"].ToObject<string>());
             }
             catch (Exception bizException)
             {

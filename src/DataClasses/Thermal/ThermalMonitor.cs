@@ -21,7 +21,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.Thermal
     public class ThermalMonitor : Provider, IServiceMonitorModule<List<ThermalMonitorDataClass>>
     {
         private static readonly ILog LOG = LogManager.GetLogger(typeof(ThermalMonitor));
-        private static readonly IEventLog _logManager = EventLogManager.GetEventLogWrapper(typeof(ThermalMonitor));
+        private static readonly IEventLog _loggingWrapper = EventLogManager.GetEventLogWrapper(typeof(ThermalMonitor));
         /// <summary>
         /// Static, so every instance shares it: Setup on any instance replaces it, and Close on any
         /// instance closes it.
@@ -161,7 +161,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.Thermal
                             {
                                 String Msg = " Failed to collect " + thermalName + "status information from Fusion Service";
                                 LOG.Warn(Msg);
-                                _logManager.LogWindowsEventInformation(Msg, WindowsEventCodes.GET_THERMAL_DIAGNOSTIC_FUSION_UNSUCCESSFUL);
+                                _loggingWrapper.LogWindowsEventInformation(Msg, WindowsEventCodes.GET_THERMAL_DIAGNOSTIC_FUSION_UNSUCCESSFUL);
                             }
 
                             break;
